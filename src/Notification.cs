@@ -1,6 +1,7 @@
 using System;
 using AudioToolbox;
 using Foundation;
+using SolmeTix.ConstantNotifications.Core;
 using UIKit;
 using UserNotifications;
 
