@@ -6,8 +6,7 @@ namespace SolmeTix.ConstantNotifications.iOS
     {
         public override void RegisterServices(ICompositionBatch batch)
         {
-            // A new service is built on each resolve, so pending notices are not shared between
-            // separately resolved instances.
+            // Core builds the service once, so every resolve shares its pending notices.
             batch.Register<IConstantNotificationsService>(() => new ConstantNotificationsService());
         }
     }

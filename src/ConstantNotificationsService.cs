@@ -20,7 +20,7 @@ namespace SolmeTix.ConstantNotifications.iOS
 
         IConstantNotificationsHandler _handler => Service<IConstantNotificationsHandler>.GetInstance();
 
-        Dictionary<int, NotificationData> _notifications = new Dictionary<int, NotificationData>();
+        OrderedDictionary<int, NotificationData> _notifications = new OrderedDictionary<int, NotificationData>();
         Notification _notification;
 
         public int GenerateId(object data)
@@ -78,8 +78,7 @@ namespace SolmeTix.ConstantNotifications.iOS
                 return;
             }
 
-            // Falls back to the last entry enumerated; the dictionary does not promise this is the
-            // newest notice, especially after removals.
+            // Falls back to the newest notice still pending.
             var lastNotification = _notifications.Last().Value;
             Notify(lastNotification.Title, lastNotification.Body, lastNotification.Data);
         }
@@ -87,12 +86,12 @@ namespace SolmeTix.ConstantNotifications.iOS
         public void RemoveAll()
         {
             _notifications.Clear();
+            // A queued removal still takes off the banner that was up.
+            var notification = _notification;
             Dispatcher.RunOnMainThread(() =>
             {
-                _notification?.Remove();
+                notification?.Remove();
             });
-            // Cleared right away on the calling thread, while the queued removal still captures
-            // the field when it runs.
             _notification = null;
         }
     }

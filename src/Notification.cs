@@ -33,24 +33,31 @@ namespace SolmeTix.ConstantNotifications.iOS
 
         public async void Show()
         {
-            _handler.AddViewToParent(_view);
-
-            var canPlaySounds = UIApplication.SharedApplication.CurrentUserNotificationSettings;
-
-            // The alert sound plays only when notification sounds are enabled; the gesture and
-            // frame are applied after the sound finishes.
-            if ((await UNUserNotificationCenter.Current.GetNotificationSettingsAsync()).SoundSetting == UNNotificationSetting.Enabled)
+            try
             {
-                // The sound player is disposed as soon as playback completes.
-                using (SystemSound soundPlayer = new SystemSound(1002))
-                    await soundPlayer.PlayAlertSoundAsync();
+                _handler.AddViewToParent(_view);
+
+                var canPlaySounds = UIApplication.SharedApplication.CurrentUserNotificationSettings;
+
+                // The alert sound plays only when notification sounds are enabled; the gesture and
+                // frame are applied after the sound finishes.
+                if ((await UNUserNotificationCenter.Current.GetNotificationSettingsAsync()).SoundSetting == UNNotificationSetting.Enabled)
+                {
+                    // The sound player is disposed as soon as playback completes.
+                    using (SystemSound soundPlayer = new SystemSound(1002))
+                        await soundPlayer.PlayAlertSoundAsync();
+                }
+                _view.AddGestureRecognizer(_tap);
+                _view.SetNeedsDisplay();
+                // The frame is set on every Show so the handler can change the banner's position
+                // between notices.
+                _view.Frame = _handler.ViewFrame;
+                _view.LayoutIfNeeded();
             }
-            _view.AddGestureRecognizer(_tap);
-            _view.SetNeedsDisplay();
-            // The frame is set on every Show so the handler can change the banner's position
-            // between notices.
-            _view.Frame = _handler.ViewFrame;
-            _view.LayoutIfNeeded();
+            catch (Exception e)
+            {
+                _handler.OnError(e);
+            }
         }
 
         public void Remove()

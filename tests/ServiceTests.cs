@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using AudioToolbox;
 using CoreGraphics;
 using SolmeTix.ConstantNotifications.Core;
@@ -22,6 +23,7 @@ public class ServiceTests
         public List<string> Log = new List<string>();
         public List<UIView> OnScreen = new List<UIView>();
         public Exception Error;
+        public bool FailToAdd;
 
         public CGRect ViewFrame => new CGRect(1, 2, 3, 4);
 
@@ -38,6 +40,8 @@ public class ServiceTests
 
         public void AddViewToParent(UIView view)
         {
+            if (FailToAdd)
+                throw new InvalidOperationException();
             if (!OnScreen.Contains(view))
                 OnScreen.Add(view);
         }
@@ -106,5 +110,53 @@ public class ServiceTests
         _handler.OnScreen.Single().Tap();
         Assert.Equal("tap 2", _handler.Log.Last());
         Assert.DoesNotContain("tap 1", _handler.Log);
+    }
+
+    [Fact]
+    public void RemoveFallsBackToTheNewestPendingNotice()
+    {
+        _service.Notify("a", "A", 1);
+        _service.Notify("b", "B", 2);
+        _service.Notify("c", "C", 3);
+        _service.Remove(1);
+        _service.Notify("d", "D", 4);
+        _service.Remove(3);
+        _service.Remove(9);
+        Assert.Equal("update d D 4", _handler.Log.Last());
+        _service.Remove(2);
+        _service.Remove(4);
+        Assert.Empty(_handler.OnScreen);
+    }
+
+    class QueueContext : SynchronizationContext
+    {
+        public Queue<Action> Queue = new Queue<Action>();
+
+        public override void Post(SendOrPostCallback callback, object state) => Queue.Enqueue(() => callback(state));
+    }
+
+    [Fact]
+    public void QueuedRemoveAllTakesTheBannerOff()
+    {
+        var context = new QueueContext();
+        SynchronizationContext.SetSynchronizationContext(context);
+        CompositionBatch.Compose();
+        _service.Notify("a", "A", 1);
+        var thread = new Thread(_service.RemoveAll);
+        thread.Start();
+        thread.Join();
+        while (context.Queue.Count > 0)
+            context.Queue.Dequeue()();
+        Assert.Empty(_handler.OnScreen);
+        _service.Notify("b", "B", 2);
+        Assert.Single(_handler.OnScreen);
+    }
+
+    [Fact]
+    public void ShowFailureReachesOnError()
+    {
+        _handler.FailToAdd = true;
+        _service.Notify("a", "A", 1);
+        Assert.IsType<InvalidOperationException>(_handler.Error);
     }
 }
