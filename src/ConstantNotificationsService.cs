@@ -61,7 +61,7 @@ namespace SolmeTix.ConstantNotifications.iOS
 
             Dispatcher.RunOnMainThread(() =>
             {
-                _notification.Show();
+                _notification?.Show();
             });
         }
 

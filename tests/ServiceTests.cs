@@ -142,14 +142,21 @@ public class ServiceTests
         SynchronizationContext.SetSynchronizationContext(context);
         CompositionBatch.Compose();
         _service.Notify("a", "A", 1);
-        var thread = new Thread(_service.RemoveAll);
-        thread.Start();
-        thread.Join();
+        RunOnOtherThread(() => _service.Notify("b", "B", 2));
+        context.Queue.Dequeue()();
+        RunOnOtherThread(_service.RemoveAll);
         while (context.Queue.Count > 0)
             context.Queue.Dequeue()();
         Assert.Empty(_handler.OnScreen);
         _service.Notify("b", "B", 2);
         Assert.Single(_handler.OnScreen);
+    }
+
+    static void RunOnOtherThread(ThreadStart start)
+    {
+        var thread = new Thread(start);
+        thread.Start();
+        thread.Join();
     }
 
     [Fact]
