@@ -37,8 +37,6 @@ namespace SolmeTix.ConstantNotifications.iOS
             {
                 _handler.AddViewToParent(_view);
 
-                var canPlaySounds = UIApplication.SharedApplication.CurrentUserNotificationSettings;
-
                 // The alert sound plays only when notification sounds are enabled; the gesture and
                 // frame are applied after the sound finishes.
                 if ((await UNUserNotificationCenter.Current.GetNotificationSettingsAsync()).SoundSetting == UNNotificationSetting.Enabled)

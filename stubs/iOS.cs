@@ -43,13 +43,6 @@ namespace UIKit
     {
         internal Action Action = action;
     }
-
-    public class UIApplication
-    {
-        public static UIApplication SharedApplication { get; } = new UIApplication();
-
-        public object CurrentUserNotificationSettings { get; }
-    }
 }
 
 namespace UserNotifications
